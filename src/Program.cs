@@ -350,9 +350,7 @@ namespace M2Koordinator
         private static Color randomColor(int i)
         {
             var rand = new System.Random(i);
-            // The upper bound of Random.Next is exclusive, so the last entry in ColorList is never
-            // chosen.
-            int rnd = rand.Next(0, ColorList.Length-1);
+            int rnd = rand.Next(0, ColorList.Length);
             return ColorList[rnd];
         }
     }
