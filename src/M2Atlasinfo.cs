@@ -61,10 +61,10 @@ namespace M2Koordinator
                     // The last two digits are dropped and the rest divided by 256, so 25600 file
                     // units make one grid block. For example, 76800 becomes 768, and 768 / 256 =
                     // 3. Values that are not a multiple of 25600 are truncated.
-                    var x = 0; if (items[1] == "0" || items[1].Length < 2) x = Convert.ToInt32(items[1])/256;
+                    var x = 0; if (items[1] == "0" || items[1].Length < 3) x = Convert.ToInt32(items[1])/256;
                     else x = (Convert.ToInt32(items[1].Substring(0, items[1].Length - 2))/256);
 
-                    var y = 0; if (items[2] == "0" || items[2].Length < 2) y = Convert.ToInt32(items[2])/256;
+                    var y = 0; if (items[2] == "0" || items[2].Length < 3) y = Convert.ToInt32(items[2])/256;
                         else y = (Convert.ToInt32(items[2].Substring(0, items[2].Length - 2)) / 256);
 
                     var width = Convert.ToInt32(items[3]);

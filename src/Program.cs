@@ -156,6 +156,39 @@ namespace M2Koordinator
                 surface.BlockCount = (int) sdrBlockCount.Value;
             };
 
+            // This handler is attached once, not on every load, so a selection runs it once.
+            lbxMaps.SelectionChanged += delegate(object sender, SelectionChangedEventArgs e)
+            {
+                if (lbxMaps.SelectedItem == null) return;
+                ListBoxItem ListBoxItem = (ListBoxItem)lbxMaps.SelectedItem;
+                var cArray = (object[])ListBoxItem.Tag;
+                var map = (M2AtlasinfoMap)cArray[0];
+                var con = (M2AtlasinfoMapControl) cArray[1];
+                // All controls are dimmed first and then the chosen one is highlighted, so
+                // only one map shows as selected at a time.
+                for (var i = 0; i < Atlas.Maps.Count; i++)
+                {
+                    (surface.Children[i] as M2AtlasinfoMapControl).Background = System.Windows.Media.Brushes.Transparent;
+                    (surface.Children[i] as M2AtlasinfoMapControl).BorderBrush = System.Windows.Media.Brushes.Transparent;
+                    (surface.Children[i] as M2AtlasinfoMapControl).Effect = null;
+                    (surface.Children[i] as M2AtlasinfoMapControl).Opacity = 0.8;
+                }
+
+                con.Background = System.Windows.Media.Brushes.Red;
+                con.BorderBrush = System.Windows.Media.Brushes.Cyan;
+                con.Effect = new DropShadowEffect();
+                con.Opacity = 1;
+
+                surface.CurrentMap = map;
+                lblCurrName.Content = map.Name;
+                // Grid units are shown beside file units. One block is 25600 file units, which
+                // matches the scaling in M2Atlasinfo.Write, so X = 3 shows "(76800)".
+                lblCurrX.Content = "X: " + map.X.ToString("00") + "     (" + (map.X*25600) + ")";
+                lblCurrY.Content = "Y: " + map.Y.ToString("00") + "     (" + (map.Y*25600) + ")";
+                lblCurrWidth.Content = "Width: " + map.Width;
+                lblCurrHeight.Content = "Height: " + map.Height;
+            };
+
             btnOpenFile.Click += delegate
             {
                 var opfdial = new OpenFileDialog {Filter = "Text files (*.txt) | *.txt;"};
@@ -163,7 +196,11 @@ namespace M2Koordinator
                 // A cancelled dialog leaves FileName empty, which ends the load before anything is
                 // cleared.
                 if (opfdial.FileName == "" || opfdial.FileName == null) return;
-                Atlas.Read(opfdial.FileName);
+                // An invalid file is reported and leaves the loaded atlas as it was.
+                var atlas = new M2Atlasinfo();
+                try { atlas.Read(opfdial.FileName); }
+                catch (Exception ex) { MessageBox.Show(ex.Message); return; }
+                Atlas = atlas;
 
                 surface.Children.Clear();
                 lbxMaps.Items.Clear();
@@ -194,40 +231,6 @@ namespace M2Koordinator
                 }
                 lbxMapsLabel.Content = "Maps Anzahl: " + Atlas.Maps.Count;
 
-                // This handler is attached again on every load, so after n loads a selection runs
-                // it n times. The result is the same each time, only repeated.
-                lbxMaps.SelectionChanged += delegate(object sender, SelectionChangedEventArgs e)
-                {
-                    if (lbxMaps.SelectedItem == null) return;
-                    ListBoxItem ListBoxItem = (ListBoxItem)lbxMaps.SelectedItem;
-                    var cArray = (object[])ListBoxItem.Tag;
-                    var map = (M2AtlasinfoMap)cArray[0];
-                    var con = (M2AtlasinfoMapControl) cArray[1];
-                    // All controls are dimmed first and then the chosen one is highlighted, so
-                    // only one map shows as selected at a time.
-                    for (var i = 0; i < Atlas.Maps.Count; i++)
-                    {
-                        (surface.Children[i] as M2AtlasinfoMapControl).Background = System.Windows.Media.Brushes.Transparent;
-                        (surface.Children[i] as M2AtlasinfoMapControl).BorderBrush = System.Windows.Media.Brushes.Transparent;
-                        (surface.Children[i] as M2AtlasinfoMapControl).Effect = null;
-                        (surface.Children[i] as M2AtlasinfoMapControl).Opacity = 0.8;
-                    }
-
-                    con.Background = System.Windows.Media.Brushes.Red;
-                    con.BorderBrush = System.Windows.Media.Brushes.Cyan;
-                    con.Effect = new DropShadowEffect();
-                    con.Opacity = 1;
-
-                    surface.CurrentMap = map;
-                    lblCurrName.Content = map.Name;
-                    // Grid units are shown beside file units. One block is 25600 file units, which
-                    // matches the scaling in M2Atlasinfo.Write, so X = 3 shows "(76800)".
-                    lblCurrX.Content = "X: " + map.X.ToString("00") + "     (" + (map.X*25600) + ")";
-                    lblCurrY.Content = "Y: " + map.Y.ToString("00") + "     (" + (map.Y*25600) + ")";
-                    lblCurrWidth.Content = "Width: " + map.Width;
-                    lblCurrHeight.Content = "Height: " + map.Height;
-                };
-
                 // Selecting index 0 fills the labels and highlights the first map straight after
                 // loading. If the file had no maps, SelectedIndex stays -1.
                 lbxMaps.SelectedIndex = 0;
@@ -245,7 +248,7 @@ namespace M2Koordinator
                     Atlas.Write(saveFileDialog.FileName);
             };
             // PreviewKeyDown runs before the focused control handles the key. Because e.Handled is
-            // always set, the arrow keys move the map and never scroll the list or the scroll
+            // set for the arrow keys, they move the map and never scroll the list or the scroll
             // viewer.
             MainWindow.PreviewKeyDown += delegate(object sender, KeyEventArgs e)
             {
@@ -300,9 +303,9 @@ namespace M2Koordinator
                     lblCurrHeight.Content = "Height: " + map.Height;
                 }
 
-                // Every key press is swallowed here, not only the arrow keys, and this happens
-                // even when no map is selected.
-                e.Handled = true;
+                // Only the arrow keys are swallowed, even when no map is selected; other keys
+                // reach the focused control.
+                if (e.Key == Key.Up || e.Key == Key.Down || e.Key == Key.Left || e.Key == Key.Right) e.Handled = true;
             };
 
             spLeftPanel.Children.Add(btnOpenFile);

@@ -33,13 +33,14 @@ namespace M2Koordinator.Tests
             atlas.Read(WriteFile(
                 "map_a1\t76800\t0\t4\t5",
                 "map_b1   0      230400  6 7",
-                "map_c1 \t \t512000\t  \t1280000 \t8\t9"));
+                "map_c1 \t \t512000\t  \t1280000 \t8\t9",
+                "map_d1\t50\t99\t1\t2"));
 
-            Assert.Equal(new[] { "map_a1", "map_b1", "map_c1" }, atlas.Maps.Select(m => m.Name));
-            Assert.Equal(new[] { 3, 0, 20 }, atlas.Maps.Select(m => m.X));
-            Assert.Equal(new[] { 0, 9, 50 }, atlas.Maps.Select(m => m.Y));
-            Assert.Equal(new[] { 4, 6, 8 }, atlas.Maps.Select(m => m.Width));
-            Assert.Equal(new[] { 5, 7, 9 }, atlas.Maps.Select(m => m.Height));
+            Assert.Equal(new[] { "map_a1", "map_b1", "map_c1", "map_d1" }, atlas.Maps.Select(m => m.Name));
+            Assert.Equal(new[] { 3, 0, 20, 0 }, atlas.Maps.Select(m => m.X));
+            Assert.Equal(new[] { 0, 9, 50, 0 }, atlas.Maps.Select(m => m.Y));
+            Assert.Equal(new[] { 4, 6, 8, 1 }, atlas.Maps.Select(m => m.Width));
+            Assert.Equal(new[] { 5, 7, 9, 2 }, atlas.Maps.Select(m => m.Height));
         }
 
         [Fact]
