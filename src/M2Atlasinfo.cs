@@ -180,27 +180,27 @@ namespace M2Koordinator
             Height = (_blockSize*_blockCount);
             Width = (_blockSize*_blockCount);
 
-            double drawVar = 0;
+            double offset = 0;
             // Row index i is compared with the map's Y and column index with its X, so the shaded
             // bands start at the map's grid position. A map at a negative position, or beyond
             // BlockCount, gets no band.
             for (int i = 0; i < _blockCount+1; i++)
             {
                 if(_currMap != null) 
-                    if (i == _currMap.Y) dc.DrawRectangle(System.Windows.Media.Brushes.SlateGray, null, new Rect(0, (drawVar), ActualWidth, (_currMap.Height*_blockSize)));
+                    if (i == _currMap.Y) dc.DrawRectangle(System.Windows.Media.Brushes.SlateGray, null, new Rect(0, offset, ActualWidth, (_currMap.Height*_blockSize)));
                 if (_currMap != null)
-                    if (i == _currMap.X) dc.DrawRectangle(System.Windows.Media.Brushes.SlateGray, null, new Rect((drawVar), 0, (_currMap.Width*_blockSize), ActualHeight));
-                drawVar += _blockSize;
+                    if (i == _currMap.X) dc.DrawRectangle(System.Windows.Media.Brushes.SlateGray, null, new Rect(offset, 0, (_currMap.Width*_blockSize), ActualHeight));
+                offset += _blockSize;
             }
 
-            drawVar = 0;
+            offset = 0;
             // The loop runs BlockCount + 1 times so that the closing line is drawn on the far
             // edge.
             for (int i = 0; i < _blockCount+1; i++)
             {
-                dc.DrawLine(cPen, new Point(0, (drawVar)), new Point(ActualWidth, (drawVar)));
-                dc.DrawLine(cPen, new Point((drawVar), 0), new Point((drawVar), ActualHeight));
-                drawVar += _blockSize;
+                dc.DrawLine(cPen, new Point(0, offset), new Point(ActualWidth, offset));
+                dc.DrawLine(cPen, new Point(offset, 0), new Point(offset, ActualHeight));
+                offset += _blockSize;
             }
         }
     }

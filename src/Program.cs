@@ -160,10 +160,10 @@ namespace M2Koordinator
             lbxMaps.SelectionChanged += delegate(object sender, SelectionChangedEventArgs e)
             {
                 if (lbxMaps.SelectedItem == null) return;
-                ListBoxItem ListBoxItem = (ListBoxItem)lbxMaps.SelectedItem;
-                var cArray = (object[])ListBoxItem.Tag;
-                var map = (M2AtlasinfoMap)cArray[0];
-                var con = (M2AtlasinfoMapControl) cArray[1];
+                var item = (ListBoxItem)lbxMaps.SelectedItem;
+                var tag = (object[])item.Tag;
+                var map = (M2AtlasinfoMap)tag[0];
+                var mapControl = (M2AtlasinfoMapControl) tag[1];
                 // All controls are dimmed first and then the chosen one is highlighted, so
                 // only one map shows as selected at a time.
                 for (var i = 0; i < Atlas.Maps.Count; i++)
@@ -174,10 +174,10 @@ namespace M2Koordinator
                     (surface.Children[i] as M2AtlasinfoMapControl).Opacity = 0.8;
                 }
 
-                con.Background = System.Windows.Media.Brushes.Red;
-                con.BorderBrush = System.Windows.Media.Brushes.Cyan;
-                con.Effect = new DropShadowEffect();
-                con.Opacity = 1;
+                mapControl.Background = System.Windows.Media.Brushes.Red;
+                mapControl.BorderBrush = System.Windows.Media.Brushes.Cyan;
+                mapControl.Effect = new DropShadowEffect();
+                mapControl.Opacity = 1;
 
                 surface.CurrentMap = map;
                 lblCurrName.Content = map.Name;
