@@ -121,11 +121,10 @@ namespace M2Koordinator
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Visible
             };
 
-            // BlockCount is fixed at 50 here to match the slider's default. It changes only when
-            // that slider moves.
+            // BlockCount starts at the slider's default. It changes only when that slider moves.
             var surface = new M2UniverseSurface
             {
-                BlockCount = 50,
+                BlockCount = (int) sdrBlockCount.Value,
                 BlockSize = sdrBlockSize.Value
             };
 
