@@ -210,14 +210,14 @@ namespace M2Koordinator
                     var map = Atlas.Maps[i];
                     // The colour is seeded by the map's index, so a map at the same position
                     // always gets the same colour across loads.
-                    var userCont = new M2AtlasinfoMapControl(Atlas.Maps[i], randomColor(i))
+                    var userCont = new M2AtlasinfoMapControl(map, randomColor(i))
                     {
                         Height = map.Height*sdrBlockSize.Value,
                         Width = map.Width*sdrBlockSize.Value
                     };
                     // The Tag holds the map and its control together so that the selection handler
                     // can reach both without looking them up by index.
-                    lbxMaps.Items.Add(new ListBoxItem {Tag = new object[] {map, userCont}, Height = 30, Content = Atlas.Maps[i].Name, HorizontalAlignment = HorizontalAlignment.Stretch});
+                    lbxMaps.Items.Add(new ListBoxItem {Tag = new object[] {map, userCont}, Height = 30, Content = map.Name, HorizontalAlignment = HorizontalAlignment.Stretch});
                     // The index is copied into a local above so each closure keeps its own value
                     // rather than the loop variable's final count.
                     userCont.MouseLeftButtonDown += delegate
